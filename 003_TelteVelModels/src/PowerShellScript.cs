@@ -33,7 +33,7 @@ namespace TelteVel.Models
             using (PowerShell powerShell = PowerShell.Create())
             {
                 powerShell.AddCommand("Get-TroubleshootingPack").AddParameter("Path", _cab.Path)
-                          .AddCommand("Invoke-TroubleshootingPack").AddParameter("AnswerFile", AppDomain.CurrentDomain.BaseDirectory + _cab.AnswerFile)
+                          .AddCommand("Invoke-TroubleshootingPack").AddParameter("AnswerFile", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _cab.AnswerFile))
                                                                    .AddParameter("Result", WorkingFolder).AddParameter("Unattended");
 
                 IAsyncResult invocation = powerShell.BeginInvoke();
