@@ -51,8 +51,10 @@ namespace TelemetryService
 
         private static bool IsEventBuffer(string body)
         {
-            try { return JObject.Parse(body) is JObject buffer && buffer["originator"] is JObject && buffer["events"] is JArray; }
+            JObject buffer;
+            try { buffer = JObject.Parse(body); }
             catch (Exception) { return false; }
+            return buffer["originator"] is JObject && buffer["events"] is JArray;
         }
     }
 }

@@ -76,7 +76,7 @@ namespace IxvevoClient.Tests
         {
             Assert.False(TelemetrySender.UploadData(""));
             Assert.False(TelemetrySender.UploadData("{ \"events\": [] }"));
-            Assert.False(Directory.EnumerateFiles(_received).GetEnumerator().MoveNext());
+            Assert.Empty(Directory.GetFiles(_received));
         }
 
         [Fact]
