@@ -103,7 +103,7 @@ namespace TelteVel.Models
                 object timeoutValue = Registry.GetValue(hklmPath + regPath, "EasyfixScriptsTimeoutInSeconds", null);
                 if (timeoutValue == null)
                 {
-                    Registry.LocalMachine.OpenSubKey(regPath, true).SetValue("EasyfixScriptsTimeoutInSeconds", _defaultTimeout);
+                    using (RegistryKey timeoutKey = Registry.LocalMachine.OpenSubKey(regPath, true)) { timeoutKey.SetValue("EasyfixScriptsTimeoutInSeconds", _defaultTimeout); }
                     timeoutValue = _defaultTimeout;
                 }
 
@@ -156,8 +156,9 @@ namespace TelteVel.Models
             try
             {
                 // get the windows version
-                String   buildNumber = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion").GetValue("CurrentBuildNumber").ToString();
-                string[] osVersion   = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion").GetValue("ProductName").ToString().Split(" ".ToCharArray());
+                using RegistryKey currentVersionKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion");
+                String   buildNumber = currentVersionKey.GetValue("CurrentBuildNumber").ToString();
+                string[] osVersion   = currentVersionKey.GetValue("ProductName").ToString().Split(" ".ToCharArray());
                 string   version     = osVersion[0] + " " + osVersion[1];
                 // Throws if CurrentBuildNumber is not numeric; the catch then reports the
                 // troubleshooter as unsupported.

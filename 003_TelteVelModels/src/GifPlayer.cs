@@ -32,6 +32,9 @@ namespace TelteVel.Models
         private int               _numFrames;
         private System.Windows.Controls.Image _imageControl;
         private System.Windows.Controls.MediaElement _audioControl;
+        // The audio handlers of the last Play, removed before the next Play adds its own.
+        private RoutedEventHandler _mediaEndedHandler;
+        private EventHandler<ExceptionRoutedEventArgs> _mediaFailedHandler;
         // Flags
         private bool              _wasReset;
         private bool              _isAnimating; 
@@ -194,11 +197,14 @@ namespace TelteVel.Models
             try
             {
 
-                _audioControl.MediaEnded += (obj, args) => { onMediaEnded(afterPlayerCallback); };
+                _audioControl.MediaEnded  -= _mediaEndedHandler;
+                _audioControl.MediaFailed -= _mediaFailedHandler;
+
+                _audioControl.MediaEnded += _mediaEndedHandler = (obj, args) => { onMediaEnded(afterPlayerCallback); };
 
                 // A failed track ends the test the same way as a finished track, so the caller is
                 // always notified.
-                _audioControl.MediaFailed += (obj, e) =>
+                _audioControl.MediaFailed += _mediaFailedHandler = (obj, e) =>
                 {
                     onMediaEnded(afterPlayerCallback);
                     if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception when playing media file => " + e.ErrorException.Message, DebugLog.IndentType.None); }
