@@ -1,5 +1,3 @@
-#pragma warning disable 1591
-
 namespace IXVEVO.SupportAssistant.Engine
 {
     /// <summary>
@@ -10,9 +8,9 @@ namespace IXVEVO.SupportAssistant.Engine
     internal static class Translations
     {
 
-        private static System.String FilePath = IXVEVO.SupportAssistant.Common.Storage.AppFile.GetRootFolderByType(IXVEVO.SupportAssistant.Common.Storage.StorageFileType.General).Path + "\\www\\Translations\\";
+        private static string FilePath = IXVEVO.SupportAssistant.Common.Storage.AppFile.GetRootFolderByType(IXVEVO.SupportAssistant.Common.Storage.StorageFileType.General).Path + "\\www\\Translations\\";
 
-        private static System.Boolean _xmlLoaded = false;
+        private static bool _xmlLoaded = false;
         private static Windows.Data.Xml.Dom.XmlDocument _xmlDoc;
 
         /// <summary>
@@ -20,7 +18,7 @@ namespace IXVEVO.SupportAssistant.Engine
         /// </summary>
         public static void Init()
         {
-            if (_xmlLoaded == true)
+            if (_xmlLoaded)
             {
                 return;
             }
@@ -30,10 +28,10 @@ namespace IXVEVO.SupportAssistant.Engine
 
                 if(System.IO.File.Exists(xmlPath))
                 {
-                    System.String strXmlOneString = System.IO.File.ReadAllText(xmlPath);
+                    string xmlText = System.IO.File.ReadAllText(xmlPath);
 
                     _xmlDoc = new Windows.Data.Xml.Dom.XmlDocument();
-                    _xmlDoc.LoadXml(strXmlOneString);
+                    _xmlDoc.LoadXml(xmlText);
 
                     _xmlLoaded = true;
                 }
@@ -43,7 +41,7 @@ namespace IXVEVO.SupportAssistant.Engine
         /// <summary>
         /// Description: Return UI display based on key. e.g: key="footer", return "footer" text; key="GetSPUUpdates", return "get updates" text
         /// </summary>
-        public static global::System.String GetTranslation([global::System.Runtime.InteropServices.In]  global::System.String key)
+        public static string GetTranslation(string key)
         {
             try
             {
@@ -58,5 +56,3 @@ namespace IXVEVO.SupportAssistant.Engine
         }
     }
 }
-
-#pragma warning restore 1591
