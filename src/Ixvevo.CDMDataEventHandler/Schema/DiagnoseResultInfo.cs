@@ -1,7 +1,3 @@
-using Ixvevo.CDMDataEventHandler.Schema;
-using System.Security.Policy;
-using static System.Collections.Specialized.BitVector32;
-
 /// <summary>
 /// Telemetry : Used to define schema for Diagnose & Fix Result Telemetry. 
 /// </summary>
@@ -42,11 +38,11 @@ namespace Ixvevo.CDMDataEventHandler.Schema
         /// <typeparam name="T"></typeparam>
         /// <param name="length"></param>
         /// <returns></returns>
-        public static Diagnosereport[] InitializeReportArray<Diagnosereport>(int length) where Diagnosereport : new()
+        public static T[] InitializeReportArray<T>(int length) where T : new()
         {
-            Diagnosereport[] array = new Diagnosereport[length];
+            T[] array = new T[length];
             for (int i = 0; i < length; i++)
-                array[i] = new Diagnosereport();
+                array[i] = new T();
             return array;
         }
 
@@ -56,11 +52,11 @@ namespace Ixvevo.CDMDataEventHandler.Schema
         /// <typeparam name="T"></typeparam>
         /// <param name="length"></param>
         /// <returns></returns>
-        public ArrayType[] InitializeArray<ArrayType>(int length) where ArrayType : new()
+        public T[] InitializeArray<T>(int length) where T : new()
         {
-            ArrayType[] array = new ArrayType[length];
+            T[] array = new T[length];
             for (int i = 0; i < length; i++)
-                array[i] = new ArrayType();
+                array[i] = new T();
             return array;
         }
     }

@@ -74,10 +74,10 @@ namespace Ixvevo.CDMDataEventHandler.Sender
             try
             {
                 // Set default as 'prod'
-                var serviceName = "pie".ToLower();
+                var serviceName = "pie";
 
                 // Create the file Path
-                var filePath = Path.Combine(Path.GetTempPath() + "HpCdmTelemetryServiceConfig.json");
+                var filePath = Path.Combine(Path.GetTempPath(), "HpCdmTelemetryServiceConfig.json");
 
                 // Fetch the Telemetry Service Name if file exist
                 if (File.Exists(filePath))
@@ -88,7 +88,7 @@ namespace Ixvevo.CDMDataEventHandler.Sender
                     LoggerUtil.LogInfo("Reading Telemetry Service Name from file, filePath = " + filePath);
                 }
 
-                // Fetch the service url based on the 
+                // Fetch the service url based on the service name
                 Constants.TelemetryServiceUrlMap.TryGetValue(serviceName, out telemetryServiceUrl);
 
                 // Concatenate with api path

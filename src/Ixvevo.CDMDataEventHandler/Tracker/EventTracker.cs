@@ -39,20 +39,20 @@ namespace Ixvevo.CDMDataEventHandler.Tracker
             appDeployedUuid = deployedUuid;
             systemUuid = sysUuid;
 
-            //Tracting sysInfoBaseEvent Event
+            // Tracking the sysInfoBase event
             SysInfoBase sysInfoBase = SysInfoBaseEvent.Instance;
-            if (!string.IsNullOrEmpty(sysUuid) && sysUuid != "Unknown".ToLower())
+            if (!string.IsNullOrEmpty(sysUuid) && sysUuid != "unknown")
             {
                 sysInfoBase.sysUuid = SchemaUtil.ValidateUUIDAndFix(sysUuid);
             }
             sysInfoBase.osName = operatingSystem;
-            TrackEvent(JsonConvert.SerializeObject(sysInfoBase).ToString(), "sysInfoBase");
+            TrackEvent(JsonConvert.SerializeObject(sysInfoBase), "sysInfoBase");
 
             PSDrSysInfo psdrSysInfo = PsdrSysInfoEvent.Instance;
 
             psdrSysInfo.psdrNTServiceVersion = SchemaUtil.ValidateDataPatternAndFix(psdrNTServiceVersion, "[^a-zA-Z0-9.:-]*", 0);
             psdrSysInfo.mPSDrLibraryVersion = SchemaUtil.ValidateDataPatternAndFix(deployedVersion, "[^a-zA-Z0-9.:-]*", 0);
-            TrackEvent(JsonConvert.SerializeObject(psdrSysInfo, Formatting.None, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }).ToString(), "psdrSystemInformation");
+            TrackEvent(JsonConvert.SerializeObject(psdrSysInfo, Formatting.None, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }), "psdrSystemInformation");
 
             LoggerUtil.LogExit();
         }
@@ -84,7 +84,7 @@ namespace Ixvevo.CDMDataEventHandler.Tracker
         public void SendTelemetry()
         {
             LoggerUtil.LogEntry();
-            var originatorDetail = OriginatorDetail.GetInstanceInstance(appVersion, appDeployedUuid, systemUuid);
+            var originatorDetail = OriginatorDetail.GetInstance(appVersion, appDeployedUuid, systemUuid);
 
             var eventBuffer = new EventBuffer
             {
@@ -92,7 +92,7 @@ namespace Ixvevo.CDMDataEventHandler.Tracker
                 events = Events.ToArray()
             };
 
-            var jsonEventBuffer = JsonConvert.SerializeObject(eventBuffer, Newtonsoft.Json.Formatting.Indented);
+            var jsonEventBuffer = JsonConvert.SerializeObject(eventBuffer, Formatting.Indented);
             DumpData(jsonEventBuffer);
             Task task = new Task(() =>
             {
@@ -106,7 +106,7 @@ namespace Ixvevo.CDMDataEventHandler.Tracker
             LoggerUtil.LogExit();
         }
 
-        private async void DumpData(string payload)
+        private void DumpData(string payload)
         {
             LoggerUtil.LogEntry();
             try
@@ -127,7 +127,7 @@ namespace Ixvevo.CDMDataEventHandler.Tracker
     {
         private static Originator OriginatorInstance;
 
-        public static Originator GetInstanceInstance(string appVersion, string appDeployedUuid, string sysUuid)
+        public static Originator GetInstance(string appVersion, string appDeployedUuid, string sysUuid)
         {
             LoggerUtil.LogEntry();
             if (OriginatorInstance == null)
@@ -137,7 +137,7 @@ namespace Ixvevo.CDMDataEventHandler.Tracker
 
             OriginatorInstance.appDeployedId = "mPSDr/5.0";
             OriginatorInstance.appDeployedUuid = appDeployedUuid;
-            if (!string.IsNullOrEmpty(sysUuid) && sysUuid != "Unknown".ToLower())
+            if (!string.IsNullOrEmpty(sysUuid) && sysUuid != "unknown")
             {
                 OriginatorInstance.sysUuid = sysUuid;
             }

@@ -8,7 +8,7 @@ namespace Ixvevo.CDMDataEventHandler.Utils
     static class Security
     {
         /// <summary>
-        /// Decrypt data using dsecific Key 
+        /// Decrypt data using specific Key 
         /// </summary>
         /// <param name="cipherText">Data which should be decrypted</param>
         /// <param name="key">Key value which should be used for decryption</param>
@@ -16,18 +16,18 @@ namespace Ixvevo.CDMDataEventHandler.Utils
         public static string Decrypt(string cipherText, string key)
         {
             LoggerUtil.LogEntry();
-            string strSymAlgmName = string.Empty;
+            string decryptedText = string.Empty;
             try
             {
                 IBuffer buffHash = GetHash(key);
 
-                IBuffer buffClearText = CryptographicBuffer.DecodeFromBase64String(cipherText);
+                IBuffer buffCipherText = CryptographicBuffer.DecodeFromBase64String(cipherText);
 
                 SymmetricKeyAlgorithmProvider objAlgProv = SymmetricKeyAlgorithmProvider.OpenAlgorithm(SymmetricAlgorithmNames.AesEcbPkcs7);
                 CryptographicKey symKey = objAlgProv.CreateSymmetricKey(buffHash);
 
-                IBuffer buffEncrypted = CryptographicEngine.Decrypt(symKey, buffClearText, null);
-                strSymAlgmName = CryptographicBuffer.ConvertBinaryToString(BinaryStringEncoding.Utf8, buffEncrypted);
+                IBuffer buffDecrypted = CryptographicEngine.Decrypt(symKey, buffCipherText, null);
+                decryptedText = CryptographicBuffer.ConvertBinaryToString(BinaryStringEncoding.Utf8, buffDecrypted);
             }
             catch (Exception ex)
             {
@@ -35,7 +35,7 @@ namespace Ixvevo.CDMDataEventHandler.Utils
             }
 
             LoggerUtil.LogExit();
-            return strSymAlgmName;
+            return decryptedText;
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace Ixvevo.CDMDataEventHandler.Utils
         public static string Encrypt(string toEncrypt, string key)
         {
             LoggerUtil.LogEntry();
-            string strSymAlgmName = string.Empty;
+            string encryptedText = string.Empty;
             try
             {
                 IBuffer buffHash = GetHash(key);
@@ -81,7 +81,7 @@ namespace Ixvevo.CDMDataEventHandler.Utils
                 CryptographicKey symKey = objAlgProv.CreateSymmetricKey(buffHash);
 
                 IBuffer buffEncrypted = CryptographicEngine.Encrypt(symKey, buffClearText, null);
-                strSymAlgmName = CryptographicBuffer.EncodeToBase64String(buffEncrypted);
+                encryptedText = CryptographicBuffer.EncodeToBase64String(buffEncrypted);
             }
             catch (Exception ex)
             {
@@ -89,7 +89,7 @@ namespace Ixvevo.CDMDataEventHandler.Utils
             }
 
             LoggerUtil.LogExit();
-            return strSymAlgmName;
+            return encryptedText;
         }
     }
 }
