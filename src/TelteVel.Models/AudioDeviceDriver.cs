@@ -18,10 +18,9 @@ namespace TelteVel.Models
         private static IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
         private static int ERROR_NO_MORE_ITEMS = 259;
         /// <summary>
-        /// Passed as the registry property code. It is never assigned, so it keeps the default
-        /// value 0.
+        /// The registry property code of the device description (SPDRP_DEVICEDESC).
         /// </summary>
-        private static UInt32 DeviceDescription;
+        private const UInt32 DeviceDescription = 0;
 
         /// <summary>
         /// Lists only devices that are currently present, not every device ever installed in the
@@ -49,7 +48,7 @@ namespace TelteVel.Models
         internal static extern bool SetupDiEnumDeviceInfo(IntPtr DeviceInfoSet, UInt32 MemberIndex, ref SP_DEVINFO_DATA DeviceInfoData);
 
         [DllImport("setupapi.dll", CharSet = CharSet.Auto, SetLastError = true)]
-        internal static extern bool SetupDiGetDeviceRegistryProperty(IntPtr DeviceInfoSet, ref SP_DEVINFO_DATA DeviceInfoData, UInt32 Property, out UInt32 PropertyRegDataType, StringBuilder PropertyBuffer, Int32 PropertyBufferSize, out Int32 RequieredSize);
+        internal static extern bool SetupDiGetDeviceRegistryProperty(IntPtr DeviceInfoSet, ref SP_DEVINFO_DATA DeviceInfoData, UInt32 Property, out UInt32 PropertyRegDataType, StringBuilder PropertyBuffer, Int32 PropertyBufferSize, out Int32 RequiredSize);
 
         [DllImport("newdev.dll", SetLastError = true)]
         internal static extern bool DiInstallDevice(IntPtr hParent, IntPtr lpInfoSet, ref SP_DEVINFO_DATA DeviceInfoData, IntPtr DriverInfoData, UInt32 Flags, ref bool NeedReboot);
@@ -71,25 +70,25 @@ namespace TelteVel.Models
         /// </summary>
         private void GetDeviceDescription(IntPtr audioDeviceHandler, ref SP_DEVINFO_DATA deviceInfo, out string deviceDescription)
         {
-            StringBuilder _deviceDescription = new StringBuilder("");
+            StringBuilder descriptionBuffer = new StringBuilder("");
 
-            uint proppType = 0;
+            uint propertyType = 0;
             int requiredSize = 0;
 
-            bool getPropertyResult = SetupDiGetDeviceRegistryProperty(audioDeviceHandler, ref deviceInfo, DeviceDescription, out proppType,
-                                                         _deviceDescription, _deviceDescription.Capacity, out requiredSize);
+            bool getPropertyResult = SetupDiGetDeviceRegistryProperty(audioDeviceHandler, ref deviceInfo, DeviceDescription, out propertyType,
+                                                         descriptionBuffer, descriptionBuffer.Capacity, out requiredSize);
             if (getPropertyResult == false && Marshal.GetLastWin32Error() == ERROR_INSUFFICIENT_BUFFER)
             {
                 // requiredSize is a byte count while the capacity counts characters, so a Unicode
                 // result gets at least enough room.
-                _deviceDescription.Capacity = requiredSize;
-                getPropertyResult = SetupDiGetDeviceRegistryProperty(audioDeviceHandler, ref deviceInfo, DeviceDescription, out proppType,
-                                                         _deviceDescription, _deviceDescription.Capacity, out requiredSize);
+                descriptionBuffer.Capacity = requiredSize;
+                getPropertyResult = SetupDiGetDeviceRegistryProperty(audioDeviceHandler, ref deviceInfo, DeviceDescription, out propertyType,
+                                                         descriptionBuffer, descriptionBuffer.Capacity, out requiredSize);
             }
 
             // The result is only used for log messages, so a fixed placeholder is enough when the
             // property can't be read.
-            deviceDescription = getPropertyResult ? _deviceDescription.ToString() : "Device has no description";
+            deviceDescription = getPropertyResult ? descriptionBuffer.ToString() : "Device has no description";
         }
 
         /// <summary>

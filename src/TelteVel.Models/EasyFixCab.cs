@@ -29,10 +29,10 @@ namespace TelteVel.Models
         /// Built from the Windows folder, so the troubleshooter packages are looked up under
         /// "&lt;Windows&gt;\diagnostics\system\".
         /// </summary>
-        protected static string                _diagnosticsPath            = System.Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\diagnostics\\";
+        protected static string                _diagnosticsPath            = Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\diagnostics\\";
         protected static string                _systemDiagnosticsPath      = _diagnosticsPath + "system\\";
         protected static string                _answerFile                 = "AnswerFile.xml";
-        private string                         _WorkingFolder;
+        private string                         _workingFolder;
         /// <summary>
         /// Volumes at or below this value count as too low. It is compared directly with the values
         /// the AudioController reports, so both must use the same 0 to 100 scale.
@@ -58,8 +58,8 @@ namespace TelteVel.Models
         public string      Name         { get { return     _cabName;        } }
         public string      Path         { get { return     _cabPath;        } }
         public string      AnswerFile   { get { return    _cabAnswerFile;   } }
-        public string      WorkingFolder {get { return _WorkingFolder;     }
-                                          set { _WorkingFolder =  value; }
+        public string      WorkingFolder {get { return _workingFolder;     }
+                                          set { _workingFolder =  value; }
         }
         protected bool ParseResults() { return true; }
 
@@ -123,7 +123,7 @@ namespace TelteVel.Models
                 // anything above throws, this is skipped.
                 ClearResultFiles();
             }
-            catch(Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception in virual bool Run(): " + e.Message, DebugLog.IndentType.None); } }
+            catch(Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception in virtual bool Run(): " + e.Message, DebugLog.IndentType.None); } }
 
             return success;
         }
@@ -142,10 +142,10 @@ namespace TelteVel.Models
                                 communicationsAudioController = new AudioController(DataFlow, ERole.eCommunications);
 
                 // Unmute the audio device.
-                bool? fixMute = multimediaAudioController.GetMasterVolumeMute() || communicationsAudioController.GetMasterVolumeMute();
+                bool fixMute = multimediaAudioController.GetMasterVolumeMute() || communicationsAudioController.GetMasterVolumeMute();
                 // One muted role is enough to unmute both, so the two roles end up in the same
                 // state.
-                if (fixMute != null && fixMute == true)
+                if (fixMute)
                 {
                     multimediaAudioController.SetMasterVolumeMute(false);
                     communicationsAudioController.SetMasterVolumeMute(false);
@@ -175,7 +175,7 @@ namespace TelteVel.Models
                     }
                 }
             }
-            catch (Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception on ApplicationMuteVolumeIssueFixed() => " + e.Message, DebugLog.IndentType.None); } }
+            catch (Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception on MuteVolumeIssueFixed() => " + e.Message, DebugLog.IndentType.None); } }
 
             return wasFixed;
         }

@@ -162,15 +162,15 @@ namespace TelteVel.Models
                 string   version     = osVersion[0] + " " + osVersion[1];
                 // Throws if CurrentBuildNumber is not numeric; the catch then reports the
                 // troubleshooter as unsupported.
-                uint     windowsBuld = uint.Parse(buildNumber);
+                uint     windowsBuild = uint.Parse(buildNumber);
 
                 if ((uint)_easyFixCabs[easyFixType].GetSupportedWindowsVersion <= uint.Parse(version.Split(" .-".ToCharArray())[1]) &&
-                     (uint)_easyFixCabs[easyFixType].GetSupportedWindowsBuild   <= windowsBuld)
+                     (uint)_easyFixCabs[easyFixType].GetSupportedWindowsBuild   <= windowsBuild)
                 {
                     isSupported = true;
                 }
             }
-            catch (Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception in bool IsEasyfixSupported(): " + e.Message, DebugLog.IndentType.None); } }
+            catch (Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception in bool IsEasyFixSupported(): " + e.Message, DebugLog.IndentType.None); } }
 
             return isSupported;
         }

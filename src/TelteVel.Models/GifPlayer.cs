@@ -98,7 +98,7 @@ namespace TelteVel.Models
                 }
             }
 
-            catch (Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception in CreateBitmapSources(): " + e.Message, DebugLog.IndentType.None); } }
+            catch (Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception in GetSource(): " + e.Message, DebugLog.IndentType.None); } }
 
             // Advances even when creating the frame fails, so one bad frame does not stop the
             // animation. For example, with 4 frames the index goes 0, 1, 2, 3, 0.
@@ -190,7 +190,7 @@ namespace TelteVel.Models
             }
         }
 
-        // Play the associated audio track and call the "onMediaEnded()" method when the audio track
+        // Play the associated audio track and call the "OnMediaEnded()" method when the audio track
         // is done.
         private void PlayAudio(System.EventHandler afterPlayerCallback)
         {
@@ -200,13 +200,13 @@ namespace TelteVel.Models
                 _audioControl.MediaEnded  -= _mediaEndedHandler;
                 _audioControl.MediaFailed -= _mediaFailedHandler;
 
-                _audioControl.MediaEnded += _mediaEndedHandler = (obj, args) => { onMediaEnded(afterPlayerCallback); };
+                _audioControl.MediaEnded += _mediaEndedHandler = (obj, args) => { OnMediaEnded(afterPlayerCallback); };
 
                 // A failed track ends the test the same way as a finished track, so the caller is
                 // always notified.
                 _audioControl.MediaFailed += _mediaFailedHandler = (obj, e) =>
                 {
-                    onMediaEnded(afterPlayerCallback);
+                    OnMediaEnded(afterPlayerCallback);
                     if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception when playing media file => " + e.ErrorException.Message, DebugLog.IndentType.None); }
                 };
 
@@ -217,7 +217,7 @@ namespace TelteVel.Models
         
         // After the audio  track and the Gif animation are both complete we close the MediaElement
         // and call the "afterPlayerCallback" method to notify the game that Audio Test is done.
-        private void onMediaEnded(System.EventHandler afterPlayerCallback)
+        private void OnMediaEnded(System.EventHandler afterPlayerCallback)
         {
             try
             {
@@ -230,7 +230,7 @@ namespace TelteVel.Models
                 // Callback the audio check game with a message that we are done.
                 if (afterPlayerCallback != null) { afterPlayerCallback(null, null); }
             }
-            catch (Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception on onMediaEnded() => " + e.Message, DebugLog.IndentType.None); } }
+            catch (Exception e) { if (DebugLog.IsDebug) { DebugLog.LogDebugMessage("Exception on OnMediaEnded() => " + e.Message, DebugLog.IndentType.None); } }
         }
 
 
